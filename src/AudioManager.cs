@@ -197,6 +197,8 @@ public class AudioManager : MonoBehaviour
         {
             case SfxId.UIButtonHover: return sfxUIButtonHover;
             case SfxId.UIButtonClick: return sfxUIButtonClick;
+            case SfxId.MaskHover:     return sfxMaskHover;
+            case SfxId.MaskClick:     return sfxMaskClick;
             case SfxId.TimeChange:    return sfxTimeChange;
             default:                  return null;
         }

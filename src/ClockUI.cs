@@ -64,6 +64,7 @@ public class ClockUI : MonoBehaviour
     public void Refresh()
     {
         if (!handPivot || !FlowManager.instance) return;
+        if (AudioManager.Instance) AudioManager.Instance.PlaySfx(SfxId.TimeChange);
 
         // A slot that none of the cases match leaves the hand at noon.
         float targetAngle = noonAngle;

@@ -77,6 +77,7 @@ public class FlowManager : MonoBehaviour
 
         SetClockVisible(false);
         if (dayLight) dayLight.SetPhaseInstant(DayPhaseLight.Phase.MainMenu);
+        if (AudioManager.Instance) AudioManager.Instance.PlayBgm(BgmType.MainMenu);
     }
 
     bool gameStarted = false;
@@ -185,6 +186,7 @@ public class FlowManager : MonoBehaviour
         if (memoryGroup) memoryGroup.SetActive(false);
         if (craftGroup) craftGroup.SetActive(false);
         if (resultGroup) resultGroup.SetActive(false);
+        if (AudioManager.Instance) AudioManager.Instance.PlayBgm(BgmType.Shop);
     }
 
     public void GoMemory()
@@ -193,6 +195,7 @@ public class FlowManager : MonoBehaviour
         if (memoryGroup) memoryGroup.SetActive(true);
         if (craftGroup) craftGroup.SetActive(false);
         if (resultGroup) resultGroup.SetActive(false);
+        if (AudioManager.Instance) AudioManager.Instance.PlayBgm(BgmType.Memory);
 
         // 让 memoryGroup 里的 Memory 子节点拿到 currentCustomer
         var mm = memoryGroup ? memoryGroup.GetComponentInChildren<MemoryGroupManager>(true) : null;
@@ -205,6 +208,7 @@ public class FlowManager : MonoBehaviour
         if (memoryGroup) memoryGroup.SetActive(false);
         if (craftGroup) craftGroup.SetActive(true);
         if (resultGroup) resultGroup.SetActive(false);
+        if (AudioManager.Instance) AudioManager.Instance.PlayBgm(BgmType.Craft);
 
         var cm = craftGroup ? craftGroup.GetComponentInChildren<CraftManager>(true) : null;
         if (cm) cm.Init(selectedMask);
@@ -236,6 +240,7 @@ public class FlowManager : MonoBehaviour
         if (mainMenuGroup) mainMenuGroup.SetActive(false);
 
         if (endGroup) endGroup.SetActive(true);
+        if (AudioManager.Instance) AudioManager.Instance.PlayBgm(BgmType.End);
         // Unlike the other clock calls this has no null check and throws if clockRoot is
         // unassigned.
         clockRoot.SetActive(false);

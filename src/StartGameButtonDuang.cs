@@ -66,6 +66,7 @@ public class StartGameButtonDuang : MonoBehaviour
 
         // 防止连点
         if (btn) btn.interactable = false;
+        if (AudioManager.Instance) AudioManager.Instance.PlaySfx(SfxId.UIButtonClick);
 
         transform.DOKill();
 
@@ -83,6 +84,7 @@ public class StartGameButtonDuang : MonoBehaviour
     public void HoverEnter()
     {
         if (!enableHover) return;
+        if (AudioManager.Instance) AudioManager.Instance.PlaySfx(SfxId.UIButtonHover);
         hoverTween?.Kill();
         hoverTween = transform.DOScale(baseScale * hoverScale, hoverDuration).SetEase(hoverEase);
     }
