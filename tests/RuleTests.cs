@@ -156,7 +156,7 @@ public class RuleTests : GameTest
         audio.PlayBgm(BgmType.MainMenu);
         Commands.Frames(Commands.FrameTime);
         Assert.Equal(0.7f, playing.volume);
-        Assert.Single(new[] { audio.bgmA, audio.bgmB }.Where(a => a.isPlaying));
+        Assert.Single(new[] { audio.bgmA, audio.bgmB }, a => a.isPlaying);
 
         audio.PlaySfx(SfxId.MaskHover);
         audio.PlaySfx(SfxId.MaskClick);
