@@ -56,7 +56,7 @@ public class Commands
 
         var handled = Pointer(verb, words);
         if (handled == null) return true;
-        output.WriteLine(handled.Value ? string.Join(" ", words) : $"{words[1]} does not answer {verb} (hidden, blocked or not interactive)");
+        if (!handled.Value) output.WriteLine($"{words[1]} does not answer {verb} (hidden, blocked or not interactive)");
         Frames(SettleSeconds);
         return true;
     }
@@ -86,6 +86,7 @@ public class Commands
                     to = new Vector2(x, y);
                 else if (words.Length == 3 && Find(words[2]) is GameObject target)
                     to = PointerDispatcher.ScreenPoint(target);
+                else if (words.Length == 3) { output.WriteLine($"no object named '{words[2]}'"); return null; }
                 else { output.WriteLine("usage: drag NAME TARGET (an object's name or X Y)"); return null; }
                 return PointerDispatcher.Drag(go, to);
         }

@@ -12,10 +12,12 @@ public static class Program
         Commands.Frames(1f);
         Console.WriteLine("Mask Shop. Commands: show, click NAME, rclick NAME, hover NAME, leave NAME, " +
                           "drag NAME TARGET|X Y, scroll NAME DY, key K, wait SECONDS, quit");
-        string line;
-        while ((line = Console.ReadLine()) != null)
+        while (true)
         {
-            if (Console.IsInputRedirected) Console.WriteLine("> " + line);
+            Console.Write("> ");
+            string line = Console.ReadLine();
+            if (line == null) break;
+            if (Console.IsInputRedirected) Console.WriteLine(line);
             if (!commands.Run(line)) break;
         }
     }

@@ -51,10 +51,8 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
-        public int samples { get; private set; }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples };
+            new AudioClip { name = name };
     }
 
     public sealed class AudioSource : Behaviour
