@@ -117,14 +117,9 @@ namespace UnityEngine
 
         static void Retire(MonoBehaviour mb)
         {
-            StopCoroutinesAndDisable(mb);
-            if (mb.awoken) mb.Send("OnDestroy");
-        }
-
-        static void StopCoroutinesAndDisable(MonoBehaviour mb)
-        {
             StopCoroutines(mb);
             if (mb.onEnabled) { mb.onEnabled = false; mb.Send("OnDisable"); }
+            if (mb.awoken) mb.Send("OnDestroy");
         }
 
         static void Kill(GameObject go)
