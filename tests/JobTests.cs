@@ -13,6 +13,8 @@ public class JobTests : GameTest
     {
         Do("hover StartButton");
         Assert.True(Obj("StartButton").transform.localScale.x > 1.05f);
+        Do("leave StartButton");
+        Assert.Equal(1f, Obj("StartButton").transform.localScale.x, 3);
         PointerDispatcher.Click(Obj("StartButton"));
         Commands.Frames(0.1f);
         Assert.True(scene.flow.mainMenuGroup.activeSelf);   // 还在 punch
