@@ -110,7 +110,6 @@ namespace UnityEngine
                 return;
             }
             var go = (GameObject)o;
-            if (go.activeInHierarchy) GameObject.Deactivate(go);
             Kill(go);
             go.transform.Detach();
         }
@@ -118,7 +117,7 @@ namespace UnityEngine
         static void Retire(MonoBehaviour mb)
         {
             StopCoroutines(mb);
-            if (mb.onEnabled) { mb.onEnabled = false; mb.Send("OnDisable"); }
+            mb.Sleep();
             if (mb.awoken) mb.Send("OnDestroy");
         }
 
