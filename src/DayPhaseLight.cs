@@ -82,6 +82,7 @@ public class DayPhaseLight : MonoBehaviour
         // The phase is stored even when there is no global light, so later blends still start from
         // it.
         currentPhase = p;
+        if (co != null) StopCoroutine(co);
         if (globalLight != null)
             Apply(GetPreset(p));
 

@@ -47,11 +47,11 @@ public class MenuSwayTween : MonoBehaviour
 
         // 旋转：ZYoyo
         rotTween = transform
-            .DOLocalRotate(new Vector3(0, 0, rotateAngle), rotateHalfPeriod, RotateMode.Fast)
+            .DOLocalRotate(baseRot.eulerAngles + new Vector3(0, 0, rotateAngle), rotateHalfPeriod, RotateMode.Fast)
             .SetEase(rotateEase)
             .SetDelay(startDelay)
             .SetLoops(-1, LoopType.Yoyo)
-            .From(new Vector3(0, 0, -rotateAngle)); // From：从 -A 开始往 +A 再回来
+            .From(baseRot.eulerAngles + new Vector3(0, 0, -rotateAngle)); // From：从 -A 开始往 +A 再回来
 
         // 浮动：Y 轴Yoyo（可选）
         if (enableFloat)

@@ -19,6 +19,8 @@ public class PlacedSticker : MonoBehaviour,
 
     public RectTransform limitRect;
 
+    float baseScale = 1f; // 滚轮设定的大小，拖拽前后保持
+
     void Awake()
     {
         rt = GetComponent<RectTransform>();
@@ -43,7 +45,7 @@ public class PlacedSticker : MonoBehaviour,
             Vector2 limitTopRight = stickerParent.InverseTransformPoint(limitCorners[2]);
 
             // 贴纸自身尺寸（保证贴纸不出框）
-            Vector2 stickerHalfSize = rt.rect.size * 0.5f;
+            Vector2 stickerHalfSize = rt.rect.size * (baseScale * 0.5f);
 
             // 限制中心位置 = 范围内 - 贴纸半尺寸
             float clampedX = Mathf.Clamp(
@@ -75,7 +77,8 @@ public class PlacedSticker : MonoBehaviour,
     {
         // Each wheel notch changes the scale by 0.05, e.g. from 1.0 to 1.05.
         float scale = eventData.scrollDelta.y * 0.05f;
-        float newScale = Mathf.Clamp(rt.localScale.x + scale, 0.2f, 3f);
+        float newScale = Mathf.Clamp(baseScale + scale, 0.2f, 3f);
+        baseScale = newScale;
         rt.localScale = new Vector3(newScale, newScale, 1f);
     }
 
@@ -84,10 +87,10 @@ public class PlacedSticker : MonoBehaviour,
     {
         if (!rt) return;
 
-        // Killing tweens stops a scale set by the wheel being animated over. The grab then scales
-        // to grabScale, and OnEndDrag sets it back to 1, so any wheel scaling is lost.
+        // Killing tweens stops a scale set by the wheel being animated over. The grab scales to
+        // grabScale times the wheel-chosen size, and OnEndDrag returns to that size.
         rt.DOKill(); // 防止连续拖拽动画叠加
-        rt.DOScale(grabScale, grabDuration).SetEase(Ease.OutBack);
+        rt.DOScale(baseScale * grabScale, grabDuration).SetEase(Ease.OutBack);
 
         if (grabPunch > 0.0001f)
         {
@@ -101,6 +104,6 @@ public class PlacedSticker : MonoBehaviour,
         if (!rt) return;
 
         rt.DOKill();
-        rt.DOScale(1f, releaseDuration).SetEase(Ease.OutQuad);
+        rt.DOScale(baseScale, releaseDuration).SetEase(Ease.OutQuad);
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// A draggable picture piece that drops into the slot under the pointer, or returns to its
 /// scattered position.
 /// </summary>
-public class PuzzlePiece : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerDownHandler
+public class PuzzlePiece : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     [HideInInspector] public int correctIndex;
     [HideInInspector] public JigsawManager manager;
@@ -48,10 +48,11 @@ public class PuzzlePiece : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
         startParent = transform.parent; // 通常是 piecesParent
     }
 
-    // 如果被点击并且已经放在槽内，则允许拖回重放
+    // 如果被拖动并且已经放在槽内，则允许拖回重放
     public void OnPointerDown(PointerEventData eventData)
     {
-        // Pressing a placed piece frees its slot at once, before any drag starts.
+        // Called from OnBeginDrag, so only a drag frees a placed piece's slot; a plain click leaves
+        // it placed.
         if (isPlaced && currentSlot != null)
         {
             // 从槽位释放
@@ -63,6 +64,7 @@ public class PuzzlePiece : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
     public void OnBeginDrag(PointerEventData eventData)
     {
+        OnPointerDown(eventData);
         rectTransform.SetAsLastSibling();
         // Turns off raycasts while dragging so the slot under the pointer can still get hover
         // events.

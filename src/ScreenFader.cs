@@ -63,6 +63,6 @@ public class ScreenFader : MonoBehaviour
     // 以防万一：强杀（某些情况下防止残留动画）
     public void Kill()
     {
-        t?.Kill();
+        t?.Kill(true); // 走完再杀：淡入的 OnComplete 会恢复点击
     }
 }

@@ -438,6 +438,8 @@ public class ShopGameManager : MonoBehaviour
 
         roundIndex = 0;
         waitingAnswer = false;
+        StopAllCoroutines();
+        buttonsTween?.Kill();
         isTransitioning = false;
         if (stageChoicePanel) stageChoicePanel.SetActive(false);
         SetButtonsScale(0f);

@@ -52,6 +52,7 @@ public class StartGameButtonDuang : MonoBehaviour
     {
         hoverTween?.Kill();
         delayTween?.Kill();
+        if (btn) btn.interactable = true; // 延迟回调被杀掉时按钮也要能再点
 
         // 防止禁用时缩放卡住
         transform.DOKill();

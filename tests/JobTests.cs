@@ -130,6 +130,7 @@ public class JobTests : GameTest
         Assert.Equal(start, Obj("Piece_0").transform.position);
         Do("drag Piece_0 Slot_0");
         Assert.Equal(Obj("Slot_0").transform.position, Obj("Piece_0").transform.position);
+        Do("click Piece_0");   // 只点不拖，仍占着槽位
 
         for (int i = 1; i < 9; i++) Do($"drag Piece_{i} Slot_{i}");
         Assert.True(jigsaw.completionPanelInstance.activeSelf);
@@ -165,6 +166,8 @@ public class JobTests : GameTest
         Assert.Equal(3f, sticker.localScale.x);
         Do("scroll PlacedSticker(Clone) -100");
         Assert.Equal(0.2f, sticker.localScale.x, 3);
+        Do("drag PlacedSticker(Clone) MaskBase");
+        Assert.Equal(0.2f, sticker.localScale.x, 3);   // 拖完保持滚轮大小
         Do("rclick PlacedSticker(Clone)");
         Assert.Equal(0, layer.childCount);
 

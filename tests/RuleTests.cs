@@ -184,7 +184,21 @@ public class RuleTests : GameTest
         Assert.True(Obj("NightRig").activeSelf && !Obj("NoonRig").activeSelf);
     }
 
-    // ---------- GroupBlackTransition ----------
+    // ---------- ScreenFader, GroupBlackTransition ----------
+
+    [Fact]
+    public void Fader_KillDuringFadeInGivesClicksBack()
+    {
+        var fader = scene.blackTransition.fader;
+        var black = Get<CanvasGroup>("ScreenFader");
+        fader.FadeToBlack();
+        Commands.Frames(0.3f);
+        fader.FadeFromBlack();
+        Commands.Frames(0.1f);
+        fader.Kill();
+        Assert.Equal(0f, black.alpha);
+        Assert.False(black.blocksRaycasts);
+    }
 
     [Fact]
     public void Black_InterruptedSwitchNeverRunsItsCallback()
