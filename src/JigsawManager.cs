@@ -65,19 +65,19 @@ public class JigsawManager : MonoBehaviour
         foreach (Transform t in slotsParent) Destroy(t.gameObject);
         slots.Clear();
 
-        int a = 3; // columns fixed to 3
-        int b = 3; // rows fixed to 3
+        int columns = 3; // columns fixed to 3
+        int rows = 3; // rows fixed to 3
 
         // 将 slots 水平居中排列
-        float startX = -(a - 1) * (slotSize.x + slotSpacing.x) / 2f;
+        float startX = -(columns - 1) * (slotSize.x + slotSpacing.x) / 2f;
         // compute top edge so slots are centered vertically
-        float startY = (b - 1) * (slotSize.y + slotSpacing.y) / 2f;
+        float startY = (rows - 1) * (slotSize.y + slotSpacing.y) / 2f;
 
-        for (int y = 0; y < b; y++)
+        for (int y = 0; y < rows; y++)
         {
-            for (int x = 0; x < a; x++)
+            for (int x = 0; x < columns; x++)
             {
-                int idx = y * a + x;
+                int idx = y * columns + x;
                 GameObject go;
                 if (slotPrefab != null) go = Instantiate(slotPrefab, slotsParent);
                 else
@@ -107,8 +107,8 @@ public class JigsawManager : MonoBehaviour
         foreach (Transform t in piecesParent) Destroy(t.gameObject);
         pieces.Clear();
 
-        int a = 3; // columns fixed to 3
-        int b = 3; // rows fixed to 3
+        int columns = 3; // columns fixed to 3
+        int rows = 3; // rows fixed to 3
 
         // 若无纹理则 avort
         if (sourceTexture == null)
@@ -140,14 +140,14 @@ public class JigsawManager : MonoBehaviour
 
         // Integer division drops leftover pixels: a 1000-wide texture gives 333-pixel columns and
         // loses the last pixel.
-        int w = srcTex.width / a;
-        int h = srcTex.height / b;
+        int w = srcTex.width / columns;
+        int h = srcTex.height / rows;
 
-        for (int row = 0; row < b; row++)
+        for (int row = 0; row < rows; row++)
         {
-            for (int col = 0; col < a; col++)
+            for (int col = 0; col < columns; col++)
             {
-                int idx = row * a + col;
+                int idx = row * columns + col;
                 // Texture y runs upward, so row 0 is cut from the top strip to match the top slot
                 // row.
                 Rect r = new Rect(col * w, (srcTex.height - (row + 1) * h), w, h);
