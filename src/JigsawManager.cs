@@ -167,8 +167,7 @@ public class JigsawManager : MonoBehaviour
                 var rt = go.GetComponent<RectTransform>();
                 rt.sizeDelta = slotSize;
 
-                var img2 = go.GetComponent<Image>();
-                img2.sprite = s;
+                go.GetComponent<Image>().sprite = s;
 
                 // Piece index follows the same row-major order as slot index, which completion
                 // checking relies on.
@@ -195,9 +194,8 @@ public class JigsawManager : MonoBehaviour
         }
 
         Texture2D result = new Texture2D(tgtW, tgtH, TextureFormat.RGBA32, false);
-        Color clear = new Color(0,0,0,0);
         Color[] cols = new Color[tgtW * tgtH];
-        for (int i = 0; i < cols.Length; i++) cols[i] = clear;
+        for (int i = 0; i < cols.Length; i++) cols[i] = Color.clear;
         result.SetPixels(cols);
 
         if (preserveAspect)
