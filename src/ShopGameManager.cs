@@ -336,7 +336,7 @@ public class ShopGameManager : MonoBehaviour
         // Trimmed because the emotion name comes from Fungus text and may carry spaces. A null
         // argument throws here.
         emotion = emotion.Trim();
-        PortraitConfig targetConfig = currentCustomer.portraits.Find((PortraitConfig p) => p.emotionName == emotion);
+        PortraitConfig targetConfig = currentCustomer.portraits.Find(p => p.emotionName == emotion);
         if (targetConfig == null || targetConfig.portraitSprite == null)
         {
             Debug.Log("找不到立绘");
