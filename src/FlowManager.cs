@@ -222,7 +222,7 @@ public class FlowManager : MonoBehaviour
         if (craftGroup) craftGroup.SetActive(false);
         if (resultGroup) resultGroup.SetActive(true);
 
-        // ★ 更严谨：先把 endGroup 关掉，防止结果页叠在 end 上面
+        // 先把 endGroup 关掉，防止结果页叠在 end 上面
         if (endGroup) endGroup.SetActive(false);
 
         var ru = resultGroup ? resultGroup.GetComponentInChildren<ResultUI>(true) : null;
@@ -270,7 +270,7 @@ public class FlowManager : MonoBehaviour
     {
         if (CurrentSlot == DaySlot.Night)
         {
-            // ★ Night：发布倒计时结束必须直接结算
+            // Night：发布倒计时结束必须直接结算
             GoResult();
         }
         else
