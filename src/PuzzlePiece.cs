@@ -49,7 +49,7 @@ public class PuzzlePiece : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
     }
 
     // 如果被拖动并且已经放在槽内，则允许拖回重放
-    public void OnPointerDown(PointerEventData eventData)
+    public void ReleaseFromSlot()
     {
         // Called from OnBeginDrag, so only a drag frees a placed piece's slot; a plain click leaves
         // it placed.
@@ -64,7 +64,7 @@ public class PuzzlePiece : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        OnPointerDown(eventData);
+        ReleaseFromSlot();
         rectTransform.SetAsLastSibling();
         // Turns off raycasts while dragging so the slot under the pointer can still get hover
         // events.
