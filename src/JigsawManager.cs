@@ -243,9 +243,8 @@ public class JigsawManager : MonoBehaviour
     {
         System.Random rng = new System.Random();
         // 计算 piecesParent 所允许的安全区域，确保碎片中心不会贴边
-        RectTransform parentRect = piecesParent;
-        float halfW = parentRect.rect.width / 2f;
-        float halfH = parentRect.rect.height / 2f;
+        float halfW = piecesParent.rect.width / 2f;
+        float halfH = piecesParent.rect.height / 2f;
 
         // Keeps each piece centre half a piece away from the edges so it lies fully inside the
         // parent.
