@@ -12,7 +12,6 @@ namespace UnityEngine.EventSystems
     public interface IEventSystemHandler { }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
@@ -91,21 +90,14 @@ namespace UnityEngine.EventSystems
         public static bool Enter(GameObject go) => Send<IPointerEnterHandler>(go, At(go), (h, d) => h.OnPointerEnter(d));
         public static bool Exit(GameObject go) => Send<IPointerExitHandler>(go, At(go), (h, d) => h.OnPointerExit(d));
 
-        /// <summary>Press and release on the object: pointer down, then click.</summary>
-        public static bool Click(GameObject go, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
-        {
-            if (!CanReach(go)) return false;
-            var data = At(go, button);
-            bool pressed = Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d));
-            return Send<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick(d)) || pressed;
-        }
+        public static bool Click(GameObject go, PointerEventData.InputButton button = PointerEventData.InputButton.Left) =>
+            Send<IPointerClickHandler>(go, At(go, button), (h, d) => h.OnPointerClick(d));
 
         /// <summary>Press on the object, begin a drag there, drag to the screen point and release there.</summary>
         public static bool Drag(GameObject go, Vector2 to)
         {
             if (!CanReach(go)) return false;
             var data = At(go);
-            Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d));
             var dragged = Handlers<IDragHandler>(go);
             if (dragged.Count == 0) return false;
             var target = ((Component)dragged[0]).gameObject;
